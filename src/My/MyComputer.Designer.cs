@@ -1,0 +1,19 @@
+namespace My {
+    
+    /// <summary>
+    /// Класс MyComputer расширяет класс Computer в
+    /// пространстве имен My и имеет место для API
+    /// используемых для работы с аппаратными компонентами, такими как
+    /// принтеры, сеть и сетевые адаптеры.
+    /// </summary>
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("MyTemplate", "8.0.0.0")]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
+    internal class MyComputer : global::Microsoft.VisualBasic.Devices.Computer {
+        
+        [global::System.Diagnostics.DebuggerHiddenAttribute()]
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
+        public MyComputer() : 
+                base() {
+        }
+    }
+}
