@@ -83,12 +83,12 @@ public class ViewStateManager {
       {
         if(_provider == null)
         {
-          ViewStateSection vsecs = GetViewStateSection();
+          ViewStateSection section = GetViewStateSection();
 
           // If the section is missing, _enabled keeps its false default, which also keeps the
-          // later vsecs dereferences unreached.
-          if (vsecs != null)
-            _enabled = vsecs.Enabled;
+          // later section dereferences unreached.
+          if (section != null)
+            _enabled = section.Enabled;
 
           // Marked as set even without a section, so Enabled does not reread configuration
           // afterwards.
@@ -97,11 +97,11 @@ public class ViewStateManager {
           if(_enabled)
           {
             _providers = new ViewStateProviderCollection();
-            ProvidersHelper.InstantiateProviders(vsecs.Providers,_providers,typeof (ViewStateProvider));
+            ProvidersHelper.InstantiateProviders(section.Providers,_providers,typeof (ViewStateProvider));
             
             // The default name must match a configured provider's name; a missing or unmatched
             // name yields null and the exception below.
-            _provider = _providers[vsecs.DefaultProvider];
+            _provider = _providers[section.DefaultProvider];
 
             if(_provider == null)
               throw new ViewStateProviderException("Unable to load default ViewStateProvider");
